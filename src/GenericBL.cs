@@ -29,7 +29,7 @@ namespace FT.GenericBL
                 lock (objLock)
                 {
                     Directory.CreateDirectory(strFolder);
-                    File.AppendAllText(Path.Combine(strFolder, "Log.txt"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " | " + strSource + " | " + strMethod + " | " + strMessage + Environment.NewLine);
+                    File.AppendAllText(Path.Combine(strFolder, "Log.txt"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " | " + strSource + " | " + strMethod + " | " + strMessage.Replace('\n', ' ') + Environment.NewLine);
                 }
             }
             catch
