@@ -62,9 +62,8 @@ public class UserControls_Header : System.Web.UI.UserControl
             }
 
             LBLogoff.Style.Add("cursor", "pointer");
-            // Session["MODE"] must be present here. Calling ToString on a missing value throws,
-            // and the catch below only logs it, so the rest of the header is left unset.
-            if (Session["MODE"].ToString() != "")
+            // A missing MODE (for example, after the session expired) counts as empty.
+            if (Convert.ToString(Session["MODE"]) != "")
             {
                 LBLogoff.Style.Add("cursor", "pointer");
 
@@ -102,11 +101,11 @@ public class UserControls_Header : System.Web.UI.UserControl
             }
             // A WebAdmin visitor with no user id gets a bare header with no user table, ticker or
             // menu. MODE is then cleared, so later requests take the empty-mode branch.
-            if (Session["MODE"].ToString() == "WebAdmin" && Session["UserID"].ToString() != "" && Session["UserID"].ToString() != null)
+            if (Convert.ToString(Session["MODE"]) == "WebAdmin" && Session["UserID"].ToString() != "" && Session["UserID"].ToString() != null)
             {
                 divTicker.Visible = false;
             }
-            else if (Session["MODE"].ToString() == "WebAdmin" && Session["UserID"].ToString() == "")
+            else if (Convert.ToString(Session["MODE"]) == "WebAdmin" && Session["UserID"].ToString() == "")
             {
                 tblUserDtl.Visible = false;
                 divTicker.Visible = false;

@@ -100,11 +100,12 @@ public class HeaderTests
     }
 
     [Fact]
-    public void MissingModeIsLogged()
+    public void MissingModeCountsAsEmpty()
     {
         int logged = Log(Root).Length;
-        Assert.Equal("", Inner(SignIn(Main, User), "lblUserId"));
-        Assert.Contains("| Header.ascx | PAGE LOAD | System.NullReferenceException", Log(Root).Substring(logged));
+        string page = SignIn(Main, User);
+        Assert.Equal("U1 Log Out", Inner(page, "lblUserId") + " " + Inner(page, "LBLogoff"));
+        Assert.DoesNotContain("PAGE LOAD", Log(Root).Substring(logged));
     }
 
     [Fact]
