@@ -255,14 +255,14 @@ public class UserControls_Header : System.Web.UI.UserControl
             object oVal;
             // Login status is trimmed and upper-cased, so "y" or " Y " also select the first
             // connection.
-            if (ConfigManager.LOGIN_THROUGH_ODIN_STATUS.ToString().Trim().ToUpper() == "Y")
+            if (ConfigManager.LOGIN_THROUGH_ODIN_STATUS.Trim().ToUpper() == "Y")
             {
                 df = new DataFetcher(CommonMethods.SetUserInfo(Session["UserID"].ToString()).OCProfileDBConString.ToString());
                 // Single quotes in the user code are doubled so the value stays inside one SQL
                 // string literal.
                 strQry = "Exec stp_GetUserName '" + Session["UserCode"].ToString().Trim().Replace("'", "''") + "'";
             }
-            else if (ConfigManager.LOGIN_THROUGH_ODIN_STATUS.ToString().Trim().ToUpper() == "N")
+            else if (ConfigManager.LOGIN_THROUGH_ODIN_STATUS.Trim().ToUpper() == "N")
             {
                 df = new DataFetcher(GenericConfigManager.WEBADMIN_CONN_STRING);
                 strQry = "Exec stp_WAGetUserName '" + Session["UserCode"].ToString().Trim().Replace("'", "''") + "','" + strGroupCode + "'";
@@ -311,7 +311,7 @@ public class UserControls_Header : System.Web.UI.UserControl
         // records are deleted.
         CommonMethods.WriteInQueue(CommonMethods.GetLogoutRequest(strSessionId), CommonMethods.SetUserInfo(strUserId, strGroupId).OCMsmqpath.Trim());
 
-        if ((Session["MODE"] != null))
+        if (Session["MODE"] != null)
         {
             strMode = Session["MODE"].ToString();
         }
